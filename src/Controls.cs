@@ -120,6 +120,14 @@ public class Controls
 				}
 			}
 		}
+		else
+		{
+			// Keyboard: back-jumps first, since Shift+Left also fires JumpLeft.
+			if (JumpBackLeft()) return ControlAction.JumpBackLeft;
+			if (JumpBackRight()) return ControlAction.JumpBackRight;
+			if (JumpLeft()) return ControlAction.JumpLeft;
+			if (JumpRight()) return ControlAction.JumpRight;
+		}
 		return ControlAction.None;
 	}
 }

@@ -104,10 +104,13 @@ public class DeadlyHunter : DeadlyThreat
 		corners.RemoveAt(Random.Range(0, corners.Count));
 		blocks = corners.OrderBy(i => Random.Range(0, 9999)).ToArray();
 
-		// Fewer than two waypoints leaves nothing to sweep between; the hunter reports failure
-		// without destroying itself.
+		// Fewer than two waypoints leaves nothing to sweep between; the hunter removes itself and
+		// reports failure.
 		if (blocks.Length < 2)
+		{
+			Destroy(gameObject);
 			return false;
+		}
 
 		_waypoints = new Vector3[blocks.Length];
 		for (int i = 0; i < blocks.Length; i++)

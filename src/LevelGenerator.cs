@@ -375,11 +375,10 @@ public class LevelGenerator : MonoBehaviour
         if (GetBlockAtIndex(block) != null)
         {
             List<LevelBlock> blocks = new List<LevelBlock>();
-            // Upper bounds are exclusive, so the square spans radius cells before the block and
-            // radius minus one after it.
-            for (int row = block.RowIndex - radius; row < block.RowIndex + radius; row++)
+            // The square spans radius cells on each side of the block.
+            for (int row = block.RowIndex - radius; row <= block.RowIndex + radius; row++)
             {
-                for (int col = block.ColIndex - radius; col < block.ColIndex + radius; col++)
+                for (int col = block.ColIndex - radius; col <= block.ColIndex + radius; col++)
                 {
                     if (Blocks.ContainsKey(row) && Blocks[row].ContainsKey(col))
                     {

@@ -164,6 +164,8 @@ public class UIManager : MonoBehaviour {
 	public void GoToTutorial() {
 		PlayerPrefsManager.HasSeenTuto = false;
 		LevelGenerator.IsTutorialScene = true;
+		// Also offered while paused: the reload must not keep the pause's frozen time.
+		Time.timeScale = 1;
 		RestartGame();
 	}
 
@@ -189,9 +191,8 @@ public class UIManager : MonoBehaviour {
         SetCurrentScreen(GameScreen.GameOver);
         Paused = true;
         GameOverScore.text = "You reached " + _score;
-        // Equal scores count as a new high score, since the saved best is presumably updated
-        // elsewhere during play.
-        if (_score >= _highScore) {
+        // _highScore is the best from before this run, so only a higher score is a new one.
+        if (_score > _highScore) {
             GameOverHighScore.text = "New high score!";
         } else {
 		    GameOverHighScore.text = "High score is "+_highScore;
@@ -340,7 +341,12 @@ public class UIManager : MonoBehaviour {
 		LeanTween.move(MainTitle.GetComponent<RectTransform>(), new Vector2(0f, 600f), 0.6f).setEase(LeanTweenType.easeInBack);
 		
 		yield return new WaitForSeconds(1f);
-		GoToGame();
+		if (!PlayerPrefsManager.HasSeenIntro) {
+			Intro.SetActive(true);
+			StartCoroutine(AnimateIntro());
+		} else {
+			GoToGame();
+		}
 	}
 
 
@@ -367,6 +373,8 @@ public class UIManager : MonoBehaviour {
 	}
 
 	IEnumerator PlayTutorial() {
+		// Started from Awake on a reload, so the generator builds the tutorial in its Start first.
+		yield return null;
 		LevelGenerator levelGen = GameObject.FindGameObjectWithTag("Generator").GetComponent<LevelGenerator>();
 
 		// The target sits 0.25 above the path block the player must reach next.
