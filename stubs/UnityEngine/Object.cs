@@ -187,7 +187,6 @@ namespace UnityEngine
 		public override string name { get => _go.name; set => _go.name = value; }
 		public GameObject gameObject => _go;
 		public Transform transform => _go._transform;
-		public string tag { get => _go.tag; set => _go.tag = value; }
 		public T GetComponent<T>() => _go.GetComponent<T>();
 		public T GetComponentInChildren<T>() => _go.GetComponentInChildren<T>();
 
