@@ -53,6 +53,11 @@ public abstract class Scene
 	protected static void Jump(KeyCode key, bool shift = false)
 	{
 		Host.Press(key, shift);
+		Land();
+	}
+
+	static void Land()
+	{
 		Host.Frame();
 		Until(() => At != null, 2);
 		Host.Frame();
@@ -87,9 +92,7 @@ public abstract class Scene
 		Host.SetTouches(new UnityEngine.Touch { position = new Vector2(x, y), phase = TouchPhase.Began });
 		Host.Frame();
 		Host.SetTouches(new UnityEngine.Touch { position = new Vector2(float.IsNaN(endX) ? x : endX, y), phase = TouchPhase.Ended });
-		Host.Frame();
-		Until(() => At != null, 2);
-		Host.Frame();
+		Land();
 	}
 
 	[TearDown]
