@@ -22,7 +22,18 @@ namespace UnityEngine.UI
 
 	public class Image : Behaviour
 	{
-		public Sprite sprite { get; set; }
+		Sprite _sprite;
 		public Color color { get; set; } = new Color(1, 1, 1, 1);
+
+		public Sprite sprite
+		{
+			get => _sprite;
+			set
+			{
+				if (value == _sprite) return;
+				_sprite = value;
+				if (transform is RectTransform) Console.WriteLine("[" + name + "] " + (value == null ? "" : value.name));
+			}
+		}
 	}
 }
