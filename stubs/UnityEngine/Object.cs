@@ -127,11 +127,16 @@ namespace UnityEngine
 		{
 			if (_active == value) return;
 			_active = value;
-			if (_transform is RectTransform && !Host.Building)
-				Console.WriteLine("[" + name + "] " + (value ? "shown" : "hidden"));
+			if (!Host.Building) Display(value ? "shown" : "hidden");
 			foreach (var mb in Hierarchy().SelectMany(g => g._components).OfType<MonoBehaviour>())
 				if (value) mb.TryAwake();
 				else mb.StopAllCoroutines();
+		}
+
+		/// <summary>A UI object's change is printed as the screen's display.</summary>
+		internal void Display(string state)
+		{
+			if (_transform is RectTransform) Console.WriteLine("[" + name + "] " + state);
 		}
 
 		internal IEnumerable<GameObject> Hierarchy() => new[] { this }.Concat(_transform._children.ToList().SelectMany(c => c._go.Hierarchy()));

@@ -1,5 +1,4 @@
-// Stand-in for Unity's UI (UnityEngine.UI): a text's changes are printed as the screen's display.
-using System;
+// Stand-in for Unity's UI (UnityEngine.UI): a text's and an image's changes are printed as the screen's display.
 
 namespace UnityEngine.UI
 {
@@ -15,7 +14,7 @@ namespace UnityEngine.UI
 			{
 				if (value == _text) return;
 				_text = value;
-				if (transform is RectTransform) Console.WriteLine("[" + name + "] " + value);
+				gameObject.Display(value);
 			}
 		}
 	}
@@ -32,7 +31,7 @@ namespace UnityEngine.UI
 			{
 				if (value == _sprite) return;
 				_sprite = value;
-				if (transform is RectTransform) Console.WriteLine("[" + name + "] " + (value == null ? "" : value.name));
+				gameObject.Display(value == null ? "" : value.name);
 			}
 		}
 	}
