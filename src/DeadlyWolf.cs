@@ -74,7 +74,7 @@ public class DeadlyWolf : DeadlyThreat
 			}
 			transform.position = targetPos;
 			// The block the wolf stands on turns deadly for the one-second stop and goes back to
-			// walkable when it leaves.
+			// walkable when it leaves, or removes itself.
 			_patrolBlocks[_nextBlock].BlockType = BlockType.Deadly;
 
 			yield return new WaitForSeconds(1);
@@ -83,6 +83,7 @@ public class DeadlyWolf : DeadlyThreat
 			{
 				if (block == null)
 				{
+					_patrolBlocks[_nextBlock].BlockType = BlockType.Walkable;
 					Destroy(gameObject);
 					yield break;
 				}
