@@ -207,7 +207,7 @@ public class LevelGenerator : MonoBehaviour
                         }
                         if (!skip)
                         {
-                            var instant = (DeadlyThreat)Instantiate(threat, block.transform.position, Quaternion.identity);
+                            var instant = Instantiate(threat, block.transform.position, Quaternion.identity);
                             // The threat object is created before Initialize can refuse the block.
                             added = instant.Initialize(block);
                             if (added)
@@ -234,10 +234,10 @@ public class LevelGenerator : MonoBehaviour
         switch (blockType)
         {
             case BlockType.NonWalkable:
-                instant = (LevelBlock)Instantiate(NonWalkableBlocks[UnityEngine.Random.Range(0, NonWalkableBlocks.Length)], position, Quaternion.identity);
+                instant = Instantiate(NonWalkableBlocks[UnityEngine.Random.Range(0, NonWalkableBlocks.Length)], position, Quaternion.identity);
                 break;
             case BlockType.Deadly:
-                instant = (LevelBlock)Instantiate(DeadlyBlocks[UnityEngine.Random.Range(0, DeadlyBlocks.Length)], position, Quaternion.identity);
+                instant = Instantiate(DeadlyBlocks[UnityEngine.Random.Range(0, DeadlyBlocks.Length)], position, Quaternion.identity);
                 break;
             default:
                 // Past row 7, a walkable tile becomes a trap with chance 0.11 times Difficulty,
@@ -246,16 +246,16 @@ public class LevelGenerator : MonoBehaviour
                 {
                     if (UnityEngine.Random.Range(0f, 1f) < 0.7f)
                     {
-                        instant = (LevelBlock)Instantiate(RotatingBlocks[UnityEngine.Random.Range(0, RotatingBlocks.Length)], position, Quaternion.identity);
+                        instant = Instantiate(RotatingBlocks[UnityEngine.Random.Range(0, RotatingBlocks.Length)], position, Quaternion.identity);
                     }
                     else
                     {
-                        instant = (LevelBlock)Instantiate(CollapsingBlocks[UnityEngine.Random.Range(0, CollapsingBlocks.Length)], position, Quaternion.identity);
+                        instant = Instantiate(CollapsingBlocks[UnityEngine.Random.Range(0, CollapsingBlocks.Length)], position, Quaternion.identity);
                     }
                 }
                 else
                 {
-                    instant = (LevelBlock)Instantiate(WalkableBlocks[UnityEngine.Random.Range(0, WalkableBlocks.Length)], position, Quaternion.identity);
+                    instant = Instantiate(WalkableBlocks[UnityEngine.Random.Range(0, WalkableBlocks.Length)], position, Quaternion.identity);
                 }
                 break;
         }

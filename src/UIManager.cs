@@ -378,7 +378,7 @@ public class UIManager : MonoBehaviour {
 		LevelGenerator levelGen = GameObject.FindGameObjectWithTag("Generator").GetComponent<LevelGenerator>();
 
 		// The target sits 0.25 above the path block the player must reach next.
-		GameObject target = Instantiate(TargetPrefab, levelGen.GetPathBlockAtRow(2).transform.position + Vector3.up*0.25f, Quaternion.identity) as GameObject;
+		GameObject target = Instantiate(TargetPrefab, levelGen.GetPathBlockAtRow(2).transform.position + Vector3.up*0.25f, Quaternion.identity);
 
 		LeftInstructions.SetActive(true);
 		// CurrentBlock may be null while in the air, so each wait checks for null before reading
