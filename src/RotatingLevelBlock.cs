@@ -5,7 +5,7 @@ public class RotatingLevelBlock : LevelBlock {
     public float smooth;
 
     Quaternion _targetRotation;
-    float x = 1;
+    float _direction = 1;
 
 	// Use this for initialization
 	void Start () {
@@ -19,9 +19,9 @@ public class RotatingLevelBlock : LevelBlock {
         while (true)
         {
             GetComponent<AudioSource>().Play();
-            // x alternates sign so each cycle turns the tile the opposite way.
-            _targetRotation = Quaternion.FromToRotation(transform.forward, -transform.forward * x);
-            x *= -1;
+            // _direction alternates sign so each cycle turns the tile the opposite way.
+            _targetRotation = Quaternion.FromToRotation(transform.forward, -transform.forward * _direction);
+            _direction *= -1;
 
             // Walkable phase turns deadly 0.4 s after the flip starts; both branches last two
             // seconds in total.

@@ -484,13 +484,13 @@ public class UIManager : MonoBehaviour {
                 LeaderboardsNames.text = string.Empty;
                 LeaderboardsScores.text = string.Empty;
                 int i = 1;
-                foreach (var x in players) {
+                foreach (var player in players) {
                     // Only the first ten entries are listed, in the order the server returned
                     // them.
                     if (i > 10)
                         break;
-                    LeaderboardsNames.text += i + ". " + x.Name + "\n";
-                    LeaderboardsScores.text += x.Score.ToString() + "\n";
+                    LeaderboardsNames.text += i + ". " + player.Name + "\n";
+                    LeaderboardsScores.text += player.Score.ToString() + "\n";
                     i++;
                 }
                 FBLeaderboardsPanel.gameObject.SetActive(true);
