@@ -14,7 +14,7 @@ public class DeadlyWolf : DeadlyThreat
 	/// </summary>
 	private bool SetPatrolBlocks(LevelBlock block)
 	{
-		LevelBlock[] blocks = _generator.Get4CongituousBlocksAround(block);
+		LevelBlock[] blocks = _generator.Get4ContiguousBlocksAround(block);
 		if (blocks == null) return false;
 		_patrolBlocks = blocks;
 		return true;

@@ -192,7 +192,7 @@ public class LevelGenerator : MonoBehaviour
                 if (UnityEngine.Random.Range(0f, 1f) < Difficulty)
                 {
                     var added = false;
-                    var attemps = 0;
+                    var attempts = 0;
                     do
                     {
                         var rowDiff = UnityEngine.Random.Range(0, 20);
@@ -216,8 +216,8 @@ public class LevelGenerator : MonoBehaviour
                                 i++;
                             }
                         }
-                        attemps++;
-                    } while (!added && attemps < 5);
+                        attempts++;
+                    } while (!added && attempts < 5);
                 }
             }
         }
@@ -401,7 +401,7 @@ public class LevelGenerator : MonoBehaviour
     /// Looks for a diamond of four walkable tiles including this one, trying left, bottom, right
     /// and top in that order.
     /// </summary>
-    internal LevelBlock[] Get4CongituousBlocksAround(LevelBlock block)
+    internal LevelBlock[] Get4ContiguousBlocksAround(LevelBlock block)
     {
         if (!IsWalkable(block))
             return null;
